@@ -1,0 +1,14 @@
+using PersonalToolBox.Helpers;
+using System.Runtime.CompilerServices;
+
+namespace PersonalToolBox.Models;
+
+/// <summary>
+/// Ordered by severity, so comparisons like level &gt;= Warning hold.
+/// </summary>
+public enum LogLevel
+{
+    Info,
+    Warning,
+    Error
+}
