@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using System.Windows.Interop;
 using PersonalToolBox.Models;
 using PersonalToolBox.Services;
 

@@ -1,4 +1,3 @@
-using System.Windows;
 using FontAwesome.Sharp;
 
 namespace PersonalToolBox.Helpers;

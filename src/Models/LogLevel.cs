@@ -1,6 +1,3 @@
-using PersonalToolBox.Helpers;
-using System.Runtime.CompilerServices;
-
 namespace PersonalToolBox.Models;
 
 /// <summary>

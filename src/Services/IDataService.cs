@@ -1,5 +1,3 @@
-using System.Text.Json;
-using PersonalToolBox.Helpers;
 using PersonalToolBox.Models;
 
 namespace PersonalToolBox.Services;

@@ -1,4 +1,3 @@
-using PersonalToolBox.Helpers;
 using PersonalToolBox.Models;
 
 namespace PersonalToolBox.Services;
