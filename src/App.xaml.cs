@@ -29,7 +29,7 @@ public partial class App : Application
         Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
         "PersonalToolBox", "crash.log");
 
-    public static IServiceProvider? Services { get; private set; } = null!;
+    public static IServiceProvider? Services { get; private set; }
 
     public App()
     {
@@ -51,10 +51,9 @@ public partial class App : Application
 
     protected override async void OnStartup(StartupEventArgs e)
     {
-        bool createdNew;
         // Keeping the mutex in a static field holds ownership for the life of the process;
         // createdNew is false when another copy already owns the name.
-        _mutex = new Mutex(true, AppMutexName, out createdNew);
+        _mutex = new Mutex(true, AppMutexName, out bool createdNew);
         if (!createdNew)
         {
             // The same string gives the same message id in every process, so the running copy can

@@ -178,7 +178,7 @@ public class HotKeyManager
         // virtual-key code for letters and digits but not for most punctuation.
         if (keyStr.Length == 1)
         {
-            vk = (uint)char.ToUpperInvariant(keyStr[0]);
+            vk = char.ToUpperInvariant(keyStr[0]);
         }
         else if (Enum.TryParse<System.Windows.Input.Key>(keyStr, true, out var key))
         {
